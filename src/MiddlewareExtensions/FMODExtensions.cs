@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using FMOD.Studio;
+
+namespace AudioGame.MiddlewareExtensions
+{
+    public static class FMODExtensions
+    {
+        /// <summary>
+        /// The ref parameter lets the struct be used without a copy; an invalid instance gives
+        /// count 0 and an empty list.
+        /// </summary>
+        public static List<FMODDescription> GetDescriptions(this ref EventInstance eventInstance)
+        {
+            List<FMODDescription> playbackParams = new List<FMODDescription>();
+            // Get a description object of this event
+            eventInstance.getDescription(out EventDescription description);
+            // Get fmod audio params count
+            description.getParameterDescriptionCount(out int count);
+            if (count > 0)
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    description.getParameterDescriptionByIndex(i, out PARAMETER_DESCRIPTION paramDescription);
+                    playbackParams.Add(new FMODDescription
+                    {
+                        eventDescription = description,
+                        parameterDescription = paramDescription
+                    });
+                }
+            }
+            return playbackParams;
+        }
+
+        public static List<string> GetParameterLabels(this ref EventInstance eventInstance)
+        {
+            var descriptions = eventInstance.GetDescriptions();
+            int index = 0;
+            // The label index goes up once per parameter, so parameter i is asked for its label i,
+            // e.g. the third parameter gives label 2.
+            return descriptions.Select(description => { description.eventDescription.getParameterLabelByID(description.parameterDescription.id, index, out var label); ++index; return label; }).ToList();
+        }
+    }
+}

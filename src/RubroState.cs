@@ -1,0 +1,12 @@
+/// <summary>
+/// States passed around for the chasing Rubro sequence.
+/// </summary>
+public enum RubroState
+{
+    INACTIVE,
+    START,
+    CHASE,
+    WAIT,
+    GAMEOVER,
+    ESCAPE
+}

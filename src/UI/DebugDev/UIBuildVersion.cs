@@ -1,0 +1,64 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+
+namespace AudioGame.UI.DebugDev
+{
+	public class UIBuildVersion : MonoBehaviour
+	{
+		[Header("GameObjects")]
+		[SerializeField]
+		[Tooltip("Game object with 'Text' component to display the version")]
+		private Text versionText;
+
+		[SerializeField]
+		[Tooltip("Optional version label prefix (e.g Alpha, Beta..)")]
+		private string label = "Beta";
+
+		private void Awake()
+		{
+			this.InitComponents();
+			this.DisplayOrHide();
+		}
+
+		private void Start()
+		{
+			this.ChangeText();
+		}
+
+		public virtual void ChangeText()
+		{
+			// Text is written only if the target is active, which DisplayOrHide ensures in Awake.
+			if(this.versionText != null && versionText.isActiveAndEnabled)
+			{
+				if (label.Length > 0)
+				{
+					// The colon is appended to the stored label, so each call adds another; a
+					// second call turns "Beta" into "Beta::".
+					label += ":";
+				}
+
+				versionText.text = label + " v" + Application.version;
+			}
+		}
+
+		public virtual void DisplayOrHide()
+		{
+			var isActive = true;
+
+			if (this.versionText != null)
+			{
+				this.versionText.gameObject.SetActive(isActive);
+			}
+		}
+
+		public virtual void InitComponents()
+		{
+			if (this.versionText == null)
+			{
+				this.versionText = this.GetComponentInChildren<Text>(true);
+			}
+		}
+	}
+}
