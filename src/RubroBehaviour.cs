@@ -3,13 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using FMODUnity;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Playables;
 using AudioGame.Player;
 using AudioGame.Environment;
 using AudioGame.Audio;
 using UnityEngine.Timeline;
-using UnityEngine.TextCore;
 using ns = System;
 
 /// <summary>

@@ -8,5 +8,7 @@ public enum RubroState
     CHASE,
     WAIT,
     GAMEOVER,
-    ESCAPE
+    ESCAPE,
+    FIND,
+    ACTIVE
 }

@@ -3,7 +3,6 @@ using AudioGame.Audio;
 using AudioGame.Data;
 using AudioGame.Extensions.Localization;
 using AudioGame.MiddlewareExtensions;
-using AudioGame.Settings.Middleware;
 using FMOD.Studio;
 using System.Collections.Generic;
 using System.Linq;

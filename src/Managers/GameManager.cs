@@ -7,7 +7,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Localization;
-using UnityEngine.Localization.Tables;
 using AudioGame.Data;
 
 namespace AudioGame.Managers
@@ -239,12 +238,12 @@ namespace AudioGame.Managers
             var saveData = new SaveData { playerYRotation = playerYRotation, playerChoice = playerChoice, 
                 playerArea = playerArea.name, playerPosition = playerPosition };
 
-            // Rubro spawned variables
-            saveData.hasSpawnedRubro = new SpawnedRubro[49];
-
             // Areas are collected from the grandparent of the player's area, so every area must
             // share that hierarchy.
             var areasList = playerArea.transform.parent.parent.GetComponentsInChildren<Area>();
+
+            // Rubro spawned variables, one entry per area
+            saveData.hasSpawnedRubro = new SpawnedRubro[areasList.Length];
             for(int i = 0; i < areasList.Length; i++)
             {
                 saveData.hasSpawnedRubro[i].AreaName = areasList[i].name;
@@ -281,8 +280,7 @@ namespace AudioGame.Managers
             // Spawned rubros
             foreach(var spawn in loadData.hasSpawnedRubro)
             {
-                // First throws if a saved area name is missing from the scene, and empty padded
-                // entries from SaveGame can cause this.
+                // First throws if a saved area name is missing from the scene.
                 var area = areasList.First(a => a.name.Equals(spawn.AreaName));
                 area.AlreadySpawnedRubro = spawn.Value;
                 area.UpdateRubroHint();

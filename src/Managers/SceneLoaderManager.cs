@@ -54,11 +54,11 @@ namespace AudioGame.Managers
                                              System.Action<float> onProgress = null,
                                              System.Action onLoad = null)
         {
-            // The empty path check happens only in debug builds; release builds pass the empty
-            // path to SceneManager.
-            if (string.IsNullOrEmpty(scenePath) && Debug.isDebugBuild)
+            // An empty path ends the load in every build; the warning shows only in debug builds.
+            if (string.IsNullOrEmpty(scenePath))
             {
-                Debug.LogWarningFormat("The '{0}' is required to load a new scene in {1} script", "scenePath", GetType().Name);
+                if (Debug.isDebugBuild)
+                    Debug.LogWarningFormat("The '{0}' is required to load a new scene in {1} script", "scenePath", GetType().Name);
                 yield break;
             }
 

@@ -80,7 +80,7 @@ namespace AudioGame.UI
 
 		public virtual void LoadNextScene()
 		{
-			SceneLoaderManager.Instance.Load(this.nextScene.ScenePath, onComplete: () =>
+			SceneLoaderManager.Instance.Load(this.nextScene.ScenePath, onLoad: () =>
 			{
 				Debug.LogFormat("Scene: '{0}' loaded from: '{1}'", this.nextScene.ScenePath, this.GetType().Name);
 			});

@@ -11,7 +11,6 @@ using UnityEngine.Audio;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.Timeline;
-using UnityEngine.UIElements;
 using Debug = UnityEngine.Debug;
 
 namespace AudioGame.Audio.Fallback

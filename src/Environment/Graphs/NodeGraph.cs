@@ -104,14 +104,14 @@ namespace AudioGame.Environment.Graphs
             UnityEngine.Object gameObjectNode = null;
             if (gameObjectProp != null)
             {
-                _ = (UnityEngine.Object)gameObjectProp.GetValue(changes.nodeChanged);
+                gameObjectNode = (UnityEngine.Object)gameObjectProp.GetValue(changes.nodeChanged);
             }
             else
             {
                 FieldInfo gameObjectField = nodeType.GetGameObjectField();
                 if (gameObjectField != null)
                 {
-                    _ = (UnityEngine.Object)gameObjectField.GetValue(changes.nodeChanged);
+                    gameObjectNode = (UnityEngine.Object)gameObjectField.GetValue(changes.nodeChanged);
                 }
             }
 

@@ -230,7 +230,7 @@ namespace AudioGame.UI.Menus
 				if(copy.TryGetComponent(out Menu popup) 
 					&& popup is IDialogMenuActions dialogMenuHandles)
 				{
-					dialogMenuHandles.RegisterHandles(popup: copy);
+					dialogMenuHandles.RegisterHandles(dialog: copy);
 				}
 
 				// a popup can be prefab or just a modal dialog on scene
@@ -302,7 +302,7 @@ namespace AudioGame.UI.Menus
 					{
 						// An explicit scenePath takes precedence over the scene reference.
 						var sceneToLoad = (!string.IsNullOrEmpty(item.scenePath)) ? item.scenePath : item.sceneReference.ScenePath;
-						SceneLoaderManager.Instance.Load(sceneToLoad, onComplete: () =>
+						SceneLoaderManager.Instance.Load(sceneToLoad, onLoad: () =>
 						{
 							if (item.afterLoadAction != null
 								&& item.afterLoadAction.GetPersistentEventCount() > 0)
