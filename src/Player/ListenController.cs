@@ -82,8 +82,8 @@ namespace AudioGame.Player
 
         public AreaNode CurrentAreaNode { get; protected set; }
 
-        public (string, BaseNode) SelectedDestination { get; set; }
-        public (string, BaseNode) BackDestination { get; set; }
+        public (string direction, BaseNode destination) SelectedDestination { get; set; }
+        public (string direction, BaseNode destination) BackDestination { get; set; }
 
         protected Stack<Area> visitedAreas = null;
 

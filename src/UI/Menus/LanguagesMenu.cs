@@ -10,6 +10,7 @@ using UnityEngine.Localization.SmartFormat.PersistentVariables;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
 using AudioGame.Extensions.Localization;
+using AudioGame.Managers;
 
 namespace AudioGame.UI.Menus
 {

@@ -153,7 +153,7 @@ namespace AudioGame.UI.Menus
 				}
 				else if(this.audioManager != null && this.loadVolumesFromMiddleware)
 				{
-					defaultVolume = this.audioManager.GetPercentageVolume(name);
+					defaultVolume = (float)this.audioManager.GetPercentageVolume(name);
 				}
 
 				if (firstTime)
