@@ -141,7 +141,7 @@ namespace UnityEngine.InputSystem
         public ActionEvent AddActionEvent(string actionName, UnityAction<InputAction.CallbackContext> handler)
         {
             var actionEvent = new ActionEvent { actionName = actionName };
-            actionEvent.AddListener(handler);
+            actionEvent.AddPersistentListener(handler);
             actionEvents.Add(actionEvent);
             return actionEvent;
         }
@@ -180,7 +180,15 @@ namespace UnityEngine.InputSystem
                 {
                     if (actionEvent.actionName == actionName)
                     {
-                        actionEvent.Invoke(context);
+                        // As the Input System does, an exception in a handler is logged, not thrown.
+                        try
+                        {
+                            actionEvent.Invoke(context);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogException(e);
+                        }
                     }
                 }
             }

@@ -122,5 +122,16 @@ namespace UAP
         /// True for a popup over the rest of the UI.
         /// </summary>
         public bool m_PopUp;
+
+        /// <summary>
+        /// A popup that opens is read out: its first element is selected.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (m_PopUp)
+            {
+                GetComponentInChildren<UAP_BaseElement>()?.SelectItem(true);
+            }
+        }
     }
 }

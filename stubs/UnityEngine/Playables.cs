@@ -2,7 +2,6 @@
 // a director plays its timeline for the asset's duration over the frames, then stops and raises stopped.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Timeline;
 
 namespace UnityEngine.Playables
 {

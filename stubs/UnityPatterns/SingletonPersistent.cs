@@ -1,6 +1,5 @@
 // Stand-in for the UnityPatterns persistent singleton (UnityPatterns.Singleton): a singleton kept
 // across scene loads; a later copy gives way to the first one as the type's settings say.
-using System;
 using System.Reflection;
 using UnityEngine;
 using UnityPatterns.Singleton.Attributes;
@@ -57,16 +56,9 @@ namespace UnityPatterns.Singleton
         /// </summary>
         private void CopySerializedFields(T target)
         {
-            const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type type = GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (FieldInfo field in Engine.SerializedFields(GetType()))
             {
-                foreach (FieldInfo field in type.GetFields(Flags))
-                {
-                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly)
-                    {
-                        field.SetValue(target, field.GetValue(this));
-                    }
-                }
+                field.SetValue(target, field.GetValue(this));
             }
         }
     }
