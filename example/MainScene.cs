@@ -227,7 +227,7 @@ namespace AudioGame.Example
             });
 
             Hall = NewArea(areas, "Hall", new Vector3(0, 0, 0), TerrainType.STONE, generic);
-            Corridor = NewArea(areas, "Corridor", new Vector3(0, 0, 10), TerrainType.WOOD, generic);
+            Corridor = NewArea(areas, "Corridor", new Vector3(0, 0, 10), TerrainType.WOOD, generic, false);
             Exit = NewArea(areas, "Exit", new Vector3(0, 0, 20), TerrainType.GRAVEL, generic);
 
             Elements(Hall).AddRange(new[]
@@ -259,11 +259,19 @@ namespace AudioGame.Example
             });
         }
 
-        private static Area NewArea(GameObject parent, string name, Vector3 position, TerrainType terrain, GenericFMODData generic)
+        /// <summary>
+        /// An area with its ways out; its own director (the graph's arrival) is left out where the Rubro
+        /// spawns, since the spawn turns off every director of the area but the one facing back.
+        /// </summary>
+        private static Area NewArea(GameObject parent, string name, Vector3 position, TerrainType terrain, GenericFMODData generic, bool arrival = true)
         {
             GameObject go = Child(parent, name);
             go.transform.localPosition = position;
-            Director(go, 1);
+            if (arrival)
+            {
+                Director(go, 1);
+            }
+
             foreach (string direction in new[] { "Front", "Right", "Back", "Left" })
             {
                 Director(Child(go, direction), 2);
@@ -316,7 +324,7 @@ namespace AudioGame.Example
             }).ToList();
             nodes[0].Set("initial", true);
             Graph.Connect(Port(nodes[0].outputPorts, "front"), Port(nodes[1].inputPorts, "source"));
-            Graph.Connect(Port(nodes[1].outputPorts, "front"), Port(nodes[2].inputPorts, "source"));
+            Graph.Connect(Port(nodes[0].outputPorts, "left"), Port(nodes[2].inputPorts, "source"));
             player.AddComponent<SceneGraphBehaviour>().graph = Graph;
 
             Player = player.AddComponent<ListenController>();
