@@ -77,7 +77,7 @@ namespace AudioGame.Example
                 ("event:/Corridor/Description", 4), ("event:/Corridor/Back", 2), ("event:/Corridor/Forward", 2),
                 ("event:/Exit/Description", 3), ("event:/Exit/Friend", 3), ("event:/UI/Orientation", 1.5f),
                 ("event:/UI/Confirm", 0.5f), ("event:/Rubro/Intro", 3), ("event:/Rubro/Escape", 2),
-                ("event:/Rubro/Defeat", 3), ("event:/Rubro/Steps", 0),
+                ("event:/Rubro/Defeat", 3), ("event:/Rubro/Steps", 4),
             };
             foreach (var (path, length) in events)
             {
