@@ -462,5 +462,18 @@ namespace AudioGame.Tests
             Assert.True(typeof(GameObject).IsGameObjectOrBehaviour());
             Assert.False(typeof(Transform).IsGameObjectOrBehaviour());
         }
+
+        [Fact]
+        public void SceneGraphWithoutAGraphLoadsTheNodeGraphResourceAndLinksIt()
+        {
+            Game.StartUpOnly();
+            var graph = Host.CreateAsset<NodeGraph>(asset => asset.name = "NodeGraph");
+            Host.RegisterResource("NodeGraph", graph);
+
+            var behaviour = new GameObject("Player").AddComponent<SceneGraphBehaviour>();
+
+            Assert.Same(graph, behaviour.graph);
+            Assert.True(graph.IsLinkedToScene());
+        }
     }
 }

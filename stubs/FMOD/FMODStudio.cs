@@ -37,7 +37,7 @@ namespace FMOD.Studio
     /// <summary>Id of a parameter.</summary>
     public struct PARAMETER_ID
     {
-        public uint data1, data2;
+        public uint data1;
     }
 
     /// <summary>Description of a parameter.</summary>

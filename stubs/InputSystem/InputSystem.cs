@@ -70,11 +70,6 @@ namespace UnityEngine.InputSystem
             public bool performed => phase == InputActionPhase.Performed;
 
             /// <summary>
-            /// True in the canceled phase.
-            /// </summary>
-            public bool canceled => phase == InputActionPhase.Canceled;
-
-            /// <summary>
             /// The action's value (Vector2 for a stick or arrow keys, float for a button); default when of another type.
             /// </summary>
             public TValue ReadValue<TValue>() where TValue : struct

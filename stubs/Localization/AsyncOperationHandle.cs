@@ -10,8 +10,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     public enum AsyncOperationStatus
     {
         None,
-        Succeeded,
-        Failed
+        Succeeded
     }
 
     /// <summary>

@@ -15,10 +15,7 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSave = 4,
     }
 
     /// <summary>
@@ -55,11 +52,6 @@ namespace UnityEngine
         /// Hierarchy and save flags.
         /// </summary>
         public HideFlags hideFlags { get; set; }
-
-        /// <summary>
-        /// A number unique to this object.
-        /// </summary>
-        public int GetInstanceID() => instanceId;
 
         public override string ToString() => $"{name} ({GetType().FullName})";
 
@@ -188,11 +180,6 @@ namespace UnityEngine
         /// The GameObject's Transform.
         /// </summary>
         public Transform transform { get; internal set; }
-
-        /// <summary>
-        /// The GameObject itself.
-        /// </summary>
-        public GameObject gameObject => this;
 
         /// <summary>
         /// The object's own active flag.
@@ -381,10 +368,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
 
         public bool TryGetComponent(Type type, out Component component) => gameObject.TryGetComponent(type, out component);
@@ -452,22 +435,6 @@ namespace UnityEngine
             Engine.coroutines.Add(coroutine);
             coroutine.Advance();
             return coroutine;
-        }
-
-        /// <summary>
-        /// Stops a coroutine.
-        /// </summary>
-        public void StopCoroutine(Coroutine routine)
-        {
-            routine?.Stop();
-        }
-
-        /// <summary>
-        /// Stops every coroutine of this behaviour.
-        /// </summary>
-        public void StopAllCoroutines()
-        {
-            Engine.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.Stop());
         }
 
         /// <summary>
@@ -561,15 +528,6 @@ namespace UnityEngine
         {
             get => rotation.eulerAngles;
             set => rotation = Quaternion.Euler(value);
-        }
-
-        /// <summary>
-        /// Rotation relative to the parent in degrees.
-        /// </summary>
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
         }
 
         /// <summary>

@@ -54,9 +54,6 @@ namespace UnityEngine.Events
         /// <summary>Host-side: adds a persistent listener, as one set in the inspector.</summary>
         public void AddPersistentListener(UnityAction call) => AddCall(call, true);
 
-        /// <summary>Removes a runtime listener.</summary>
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
-
         /// <summary>Calls every listener.</summary>
         public void Invoke()
         {

@@ -65,16 +65,6 @@ namespace UnityEngine
         /// <summary>Scales the vector.</summary>
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 
-        /// <summary>True when the vectors are closer than 1e-5.</summary>
-        public static bool operator ==(Vector3 a, Vector3 b)
-        {
-            var d = a - b;
-            return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f;
-        }
-
-        /// <summary>Negation of ==.</summary>
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-
         /// <summary>Exact component equality.</summary>
         public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
 
@@ -254,9 +244,6 @@ namespace UnityEngine
 
         /// <summary>Instant change of momentum, using mass.</summary>
         Impulse = 1,
-
-        /// <summary>Instant change of velocity, ignoring mass.</summary>
-        VelocityChange = 2,
 
         /// <summary>Continuous acceleration, ignoring mass.</summary>
         Acceleration = 5

@@ -163,10 +163,6 @@ namespace UnityEngine
 
         public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
 
-        public static void SetInt(string key, int value) => Store(key, value.ToString(CultureInfo.InvariantCulture));
-
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
-
         public static void SetString(string key, string value) => Store(key, value);
 
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;

@@ -82,17 +82,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        /// <summary>Lowest value; the value is clamped again when it changes.</summary>
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value, true);
-            }
-        }
-
         /// <summary>Highest value; the value is clamped again when it changes.</summary>
         public float maxValue
         {
