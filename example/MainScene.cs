@@ -57,6 +57,7 @@ namespace AudioGame.Example
         public static void StartUp()
         {
             LocalizationSettings.AvailableLocales.Locales.Add(new Locale("en"));
+            LocalizationSettings.ProjectLocale = LocalizationSettings.AvailableLocales.Locales[0];
             LocalizationSettings.AvailableLocales.Locales.Add(new Locale("pt-BR"));
             LocalizationSettings.StringDatabase.SetEntry("Debug", "en", "SkipingEvent", "[{0.Item1}] Skipping the current event");
             LocalizationSettings.StringDatabase.SetEntry("Debug", "pt-BR", "SkipingEvent", "[{0.Item1}] Pulando o evento atual");
@@ -227,7 +228,7 @@ namespace AudioGame.Example
             });
 
             Hall = NewArea(areas, "Hall", new Vector3(0, 0, 0), TerrainType.STONE, generic);
-            Corridor = NewArea(areas, "Corridor", new Vector3(0, 0, 10), TerrainType.WOOD, generic, false);
+            Corridor = NewArea(areas, "Corridor", new Vector3(0, 0, 10), TerrainType.WOOD, generic);
             Exit = NewArea(areas, "Exit", new Vector3(0, 0, 20), TerrainType.GRAVEL, generic);
 
             Elements(Hall).AddRange(new[]
@@ -260,17 +261,13 @@ namespace AudioGame.Example
         }
 
         /// <summary>
-        /// An area with its ways out; its own director (the graph's arrival) is left out where the Rubro
-        /// spawns, since the spawn turns off every director of the area but the one facing back.
+        /// An area with its own director (the graph's arrival) and its ways out.
         /// </summary>
-        private static Area NewArea(GameObject parent, string name, Vector3 position, TerrainType terrain, GenericFMODData generic, bool arrival = true)
+        private static Area NewArea(GameObject parent, string name, Vector3 position, TerrainType terrain, GenericFMODData generic)
         {
             GameObject go = Child(parent, name);
             go.transform.localPosition = position;
-            if (arrival)
-            {
-                Director(go, 1);
-            }
+            Director(go, 1);
 
             foreach (string direction in new[] { "Front", "Right", "Back", "Left" })
             {

@@ -152,6 +152,31 @@ namespace AudioGame.Tests
             Assert.True(description.isPlaying);
         }
 
+        [Fact]
+        public void APauseDuringAFallbackAnnouncementLeavesThePlayerAbleToChooseAgain()
+        {
+            Game.Reset();
+            MainScene.StartUp();
+            MainScene.Load();
+            var voice = new GameObject("Hall Voice").AddComponent<AudioSource>();
+            voice.clip = AudioClip.Create("Hall description", 2);
+            var generic = Host.CreateAsset<GenericAudioData>(data => data.TalkToNPC = new AudioInfo { clip = AudioClip.Create("Talk", 2) });
+            MainScene.Hall.AudioRef = voice.gameObject.AddComponent<AudioSourceRef>().Set("genericAudioData", generic)
+                .Set("interactionElements", new List<InteractableAudioSource>
+                {
+                    new InteractableAudioSource { InteractionType = InteractableElementType.DESCRIPTION, Audio = voice },
+                    new InteractableAudioSource { InteractionType = InteractableElementType.NPC, Audio = voice },
+                });
+            Host.RunSeconds(3);
+            Assert.Contains("[Audio] play Talk", Game.Heard());
+
+            MainScene.Send("pause");
+            MainScene.Send("back");
+            MainScene.Send("right");
+
+            Assert.Contains("[Audio] play Talk", Game.Heard());
+        }
+
         [Theory]
         [InlineData("event:/Ambience/Rubro Hint", "Created programmer sound for asset 'rubro_hint' at 'event:/Ambience/Rubro Hint'")]
         [InlineData("event:/Ambience/Wind", "Programmer sound creation failed for asset 'wind' at 'event:/Ambience/Wind' with keyResult: ERR_EVENT_NOTFOUND")]
@@ -165,6 +190,21 @@ namespace AudioGame.Tests
             string heard = Game.Heard();
             Assert.Contains("[FMOD] play " + path, heard);
             Assert.Contains(log, heard);
+        }
+
+        [Fact]
+        public void TurningTheIdleObjectOffStopsItsSound()
+        {
+            Game.StartUpOnly();
+            var idle = new GameObject("Idle").AddComponent<FMODIdleBehavior>();
+            idle.eventRef = Event("event:/Ambience/Rubro Hint");
+            Host.Step();
+            var sound = (EventInstance)idle.Get("currentAudio");
+            Assert.True(sound.isValid());
+
+            idle.gameObject.SetActive(false);
+
+            Assert.False(sound.isValid());
         }
 
         [Fact]
@@ -230,6 +270,28 @@ namespace AudioGame.Tests
 
             Assert.Equal(added, manager.AddGroupMap(new MixerGroupMapping { settingsName = settingsName, groupName = groupName }));
             Assert.Equal(added ? 2 : 1, ((List<MixerGroupMapping>)manager.Get("mixerGroupMapping")).Count);
+        }
+
+        [Fact]
+        public void StopAllSamplesOfOneGroupLeavesTheOthers()
+        {
+            FMODAudioManager manager = ScoreManager();
+            RuntimeManager.DeclareEvent("event:/UI/Voice Sample", 1, "bus:/Voice_Master/Examples");
+            manager.ChangeVolumeOf("Music", value: 50);
+            manager.ChangeVolumeOf("Voice", value: 50);
+            EventInstance score = RuntimeManager.CreateInstance(Event("event:/UI/Score Sample"));
+            EventInstance voice = RuntimeManager.CreateInstance(Event("event:/UI/Voice Sample"));
+            score.start();
+            voice.start();
+
+            manager.StopAllSamples("Voice");
+            score.getPlaybackState(out PLAYBACK_STATE scoreState);
+            voice.getPlaybackState(out PLAYBACK_STATE voiceState);
+            Assert.Equal((PLAYBACK_STATE.PLAYING, PLAYBACK_STATE.STOPPED), (scoreState, voiceState));
+
+            manager.StopAllSamples();
+            score.getPlaybackState(out scoreState);
+            Assert.Equal(PLAYBACK_STATE.STOPPED, scoreState);
         }
 
         [Fact]

@@ -31,8 +31,10 @@ namespace AudioGame.Tests
             RuntimeManager.Reset();
             SteamManager.SignOut();
             LocalizationSettings.SelectedLocale = null;
+            LocalizationSettings.ProjectLocale = null;
             LocalizationSettings.AvailableLocales.Locales.Clear();
             Debug.isDebugBuild = false;
+            Application.isMobilePlatform = false;
             AudioListener.pause = false;
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "AudioGameTests", Guid.NewGuid().ToString("N"));
             Output = new StringWriter();

@@ -20,6 +20,7 @@ using StarterAssets;
 using UAP;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.InputSystem;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Components;
 using UnityEngine.Localization.Settings;
@@ -51,6 +52,42 @@ namespace AudioGame.Tests
             Assert.Same(nodes[0], MainScene.Player.BackDestination.destination);
             MainScene.Send("go");
             Assert.Same(nodes[0], MainScene.Player.CurrentAreaNode);
+        }
+
+        [Fact]
+        public void AtAMiddleNodeNextOffersTheWayBackAndGoTakesIt()
+        {
+            Game.Start();
+            var nodes = MainScene.Graph.nodes;
+            MainScene.Graph.Connect(nodes[2].outputPorts.First(p => p.fieldName == "front"), nodes[1].inputPorts.First(p => p.fieldName == "source"));
+            MainScene.Send("previous");
+            MainScene.Send("go");
+            Game.Heard();
+
+            MainScene.Send("next");
+            Assert.Contains("[Audio] play Direction front", Game.Heard());
+            MainScene.Send("next");
+            Assert.Contains("[Audio] play Direction back", Game.Heard());
+            MainScene.Send("next");
+            Assert.Contains("[Audio] play Direction front", Game.Heard());
+            MainScene.Send("previous");
+            MainScene.Send("go");
+
+            Assert.Contains("[Timeline] play Hall", Game.Heard());
+            Assert.Same(nodes[0], MainScene.Player.CurrentAreaNode);
+        }
+
+        [Fact]
+        public void GoToTheCorridorPlaysItsArrivalAndMovesTheNode()
+        {
+            Game.Start();
+            Game.Heard();
+
+            MainScene.Send("next");
+            MainScene.Send("go");
+
+            Assert.Contains("[Timeline] play Corridor", Game.Heard());
+            Assert.Same(MainScene.Graph.nodes[1], MainScene.Player.CurrentAreaNode);
         }
 
         [Fact]
@@ -167,6 +204,32 @@ namespace AudioGame.Tests
             menu.ShowIfChanged(dialog);
             Assert.True(dialog.activeSelf);
             Assert.True(menu.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SaveStoresATextFieldAndTheNextVisitFillsIt()
+        {
+            Game.Start(1);
+            InputField Visit()
+            {
+                InputField field = null;
+                Host.Build(() =>
+                {
+                    var group = new GameObject("Player Name");
+                    group.transform.SetParent(new GameObject("Settings").AddComponent<Menu>().Set("populateValuesFromPrefs", true).transform, false);
+                    field = new GameObject("Field").AddComponent<InputField>();
+                    field.transform.SetParent(group.transform, false);
+                });
+                Host.Step(1);
+                return field;
+            }
+
+            InputField first = Visit();
+            first.text = "Ana";
+            first.GetComponentInParent<Menu>().SaveAllSettings();
+
+            Assert.Equal("Ana", PlayerPrefs.GetString("Player Name"));
+            Assert.Equal("Ana", Visit().text);
         }
 
         [Theory]
@@ -297,6 +360,17 @@ namespace AudioGame.Tests
         }
 
         [Fact]
+        public void WithNoSavedOrMatchingSystemLocaleTheGameStartsInTheProjectLocale()
+        {
+            WithCulture("", () =>
+            {
+                Game.Start(1);
+                Assert.Equal("en", LocalizationSettings.SelectedLocale.Identifier.Code);
+                Assert.True(RuntimeManager.HasBankLoaded("Localized_EN_US"));
+            });
+        }
+
+        [Fact]
         public void ClearPlayerLocaleReturnsToTheSystemLocaleAndRelabels()
         {
             WithCulture("en-US", () =>
@@ -375,6 +449,8 @@ namespace AudioGame.Tests
             Host.Step(1);
             Assert.True(text.activeSelf);
             Assert.Equal("Beta: v" + Application.version, text.GetComponent<Text>().text);
+            version.GetComponent<UIBuildVersion>().ChangeText();
+            Assert.Equal("Beta: v" + Application.version, text.GetComponent<Text>().text);
         }
 
         [Theory]
@@ -385,6 +461,7 @@ namespace AudioGame.Tests
             Game.StartUpOnly();
             var sticks = new GameObject("Joysticks", typeof(UICanvasControllerInput), typeof(UIVirtualJoystick));
             var zones = new GameObject("Zones", typeof(UICanvasControllerInput), typeof(UIVirtualTouchZone));
+            zones.SetActive(false);
             var settings = new GameObject("Controls", typeof(Dropdown)).AddComponent<UIControlsSettings>();
             settings.ChangeInputs(1 - choice);
             settings.ChangeInputs(choice);
@@ -400,6 +477,19 @@ namespace AudioGame.Tests
             Assert.Same(zone.transform, zone.containerRect);
             Assert.False(zone.GetComponent<Image>().enabled);
             Assert.True(zone.gameObject.activeSelf);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AutoSwitchOfControlSchemesIsTurnedOffOnMobileOnly(bool mobile)
+        {
+            Game.StartUpOnly();
+            Application.isMobilePlatform = mobile;
+            var input = new GameObject("Input", typeof(PlayerInput), typeof(MobileDisableAutoSwitchControls)).GetComponent<PlayerInput>();
+            Host.Step();
+
+            Assert.Equal(mobile, input.neverAutoSwitchControlSchemes);
         }
 
         [Theory]

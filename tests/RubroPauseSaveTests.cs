@@ -50,6 +50,7 @@ namespace AudioGame.Tests
             string heard = Game.Heard();
             Assert.Contains("[FMOD] play event:/Rubro/Intro", heard);
             Assert.DoesNotContain("[Timeline] play Rubro", heard);
+            Assert.True(MainScene.Corridor.gameObject.activeSelf);
 
             Host.RunSeconds(7);
             heard = Game.Heard();
@@ -169,7 +170,9 @@ namespace AudioGame.Tests
             MainScene.Load();
             Host.RunSeconds(9);
 
-            Assert.Contains("[FMOD] play event:/Hall/Description", Game.Heard());
+            string heard = Game.Heard();
+            Assert.Contains("[FMOD] play event:/Hall/Description", heard);
+            Assert.DoesNotContain("[FMOD] play event:/Ambience/Rubro Hint", heard);
             Assert.Equal(180f, MainScene.Player.transform.eulerAngles.y, 1);
             Assert.True(MainScene.Corridor.AlreadySpawnedRubro);
             Assert.Equal(1f, Global("lamp_taken"));
@@ -213,6 +216,24 @@ namespace AudioGame.Tests
             {
                 SteamRemoteStorage.Folder = null;
             }
+        }
+
+        [Fact]
+        public void TheOverlayOverThePauseMenuThenOneResumeGivesBackThePlay()
+        {
+            Game.Reset();
+            SteamManager.SignIn(42);
+            MainScene.StartUp();
+            MainScene.Load();
+            Host.RunSeconds(9);
+            MainScene.Send("pause");
+
+            SteamManager.SetOverlayOpen(true);
+            SteamManager.SetOverlayOpen(false);
+
+            Assert.Equal(GameManager.GameState.IDLE, MainScene.GameManager.CurrentGameState);
+            Assert.False(MainScene.PauseMenu.gameObject.activeSelf);
+            Assert.True(MainScene.Player.GetComponent<PlayerInput>().inputIsActive);
         }
 
         [Theory]

@@ -316,6 +316,11 @@ namespace AudioGame.Environment
 
             var playableDirectors = destinationArea.GetComponentsInChildren<PlayableDirector>();
             foreach (var director in playableDirectors) {
+                // A director on the area's own object (its arrival) is left alone.
+                if (director.gameObject == destinationArea.gameObject) {
+                    continue;
+                }
+
                 var monsterEnabled = director.name.Contains(oppositeDirection);
                 // Only the director facing back toward the source stays active; every other way
                 // out is turned off.

@@ -628,6 +628,12 @@ namespace AudioGame.Managers
                     return;
                 }
 
+                // With a group name, only the buses whose path contains it are stopped.
+                if(!string.IsNullOrWhiteSpace(groupName) && !busPath.Contains(groupName))
+                {
+                    continue;
+                }
+
                 try
                 {
                     // The Examples sub-bus under each volume bus, for example
@@ -635,19 +641,7 @@ namespace AudioGame.Managers
                     busPath += "/" + SUBGROUP_SAMPLES;
 
                     Bus busMidd = FMODUnity.RuntimeManager.GetBus(busPath);
-                    FMOD.RESULT result = busMidd.stopAllEvents(STOP_MODE.ALLOWFADEOUT);
-
-                    // With a group name, the loop stops after the first bus whose path contains
-                    // it. Buses visited earlier were already stopped.
-                    if(!string.IsNullOrWhiteSpace(groupName) && result == FMOD.RESULT.OK)
-                    {
-                        groupReference.Value.getPath(out busPath);
-
-                        if(busPath.Contains(groupName))
-                        {
-                            break;
-                        }
-                    }
+                    busMidd.stopAllEvents(STOP_MODE.ALLOWFADEOUT);
                 }
                 catch(FMODUnity.BusNotFoundException)
                 {

@@ -324,9 +324,12 @@ namespace AudioGame.Managers
         /// </summary>
         protected virtual PauseGroupsAction PauseState()
         {
-            // Pausing again while already paused would store PAUSED as lastGameState, and resuming
-            // would then stay paused.
-            lastGameState = CurrentGameState;
+            // A pause while already paused keeps the state from before the first pause, so a resume
+            // gives it back.
+            if(CurrentGameState != GameState.PAUSED)
+            {
+                lastGameState = CurrentGameState;
+            }
             gameState = GameState.PAUSED;
 
             return PauseGroupsAction.PAUSE;

@@ -115,6 +115,11 @@ namespace UnityEngine.InputSystem
         public bool inputIsActive { get; private set; } = true;
 
         /// <summary>
+        /// Whether the control scheme stays as it is when another device is used.
+        /// </summary>
+        public bool neverAutoSwitchControlSchemes { get; set; }
+
+        /// <summary>
         /// Lets actions reach their handlers again.
         /// </summary>
         public void ActivateInput()

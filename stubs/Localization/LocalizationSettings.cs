@@ -36,6 +36,11 @@ namespace UnityEngine.Localization.Settings
             new List<IStartupLocaleSelector> { new PlayerPrefLocaleSelector(), new SystemLocaleSelector() };
 
         /// <summary>
+        /// Host-side: the project's own locale, selected when no startup selector finds one.
+        /// </summary>
+        public static Locale ProjectLocale { get; set; }
+
+        /// <summary>
         /// The string tables.
         /// </summary>
         public static LocalizedStringDatabase StringDatabase { get; } = new LocalizedStringDatabase();
@@ -46,8 +51,8 @@ namespace UnityEngine.Localization.Settings
         public static AsyncOperationHandle<LocalizationSettings> InitializationOperation => new AsyncOperationHandle<LocalizationSettings>(instance);
 
         /// <summary>
-        /// The current locale: at first the one the startup selectors pick. Setting another locale saves its
-        /// code to the player's preferences and raises <see cref="SelectedLocaleChanged"/>.
+        /// The current locale: at first the one the startup selectors pick, else the project's. Setting another
+        /// locale saves its code to the player's preferences and raises <see cref="SelectedLocaleChanged"/>.
         /// </summary>
         public static Locale SelectedLocale
         {
@@ -59,6 +64,7 @@ namespace UnityEngine.Localization.Settings
                     {
                         selectedLocale ??= selector.GetStartupLocale(AvailableLocales);
                     }
+                    selectedLocale ??= ProjectLocale;
                 }
                 return selectedLocale;
             }

@@ -71,9 +71,9 @@ namespace UnityEngine
         public static bool isPlaying => true;
 
         /// <summary>
-        /// Not a phone or tablet.
+        /// Whether the game runs on a phone or tablet (host-settable, false by default).
         /// </summary>
-        public static bool isMobilePlatform => false;
+        public static bool isMobilePlatform { get; set; }
 
         /// <summary>
         /// The game's version (host-settable).

@@ -18,6 +18,14 @@ namespace AudioGame.Audio.FMOD
             StartIdleBehavior();
         }
 
+        /// <summary>
+        /// Stops the idle sound when the object is turned off or destroyed.
+        /// </summary>
+        void OnDisable()
+        {
+            currentAudio.stop(STOP_MODE.ALLOWFADEOUT);
+        }
+
         private void StartIdleBehavior()
         {
             if (eventRef.IsNull)

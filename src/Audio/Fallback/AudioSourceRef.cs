@@ -38,13 +38,14 @@ namespace AudioGame.Audio.Fallback
         public bool IsValid { get; protected set; }
 
         /// <summary>
-        /// True while either the last selected source or the running cutscene director is playing.
+        /// True while either the last selected source is playing or paused, or the running cutscene
+        /// director is playing.
         /// </summary>
         public bool IsPlaying
         {
             get
             {
-                return (currentAudio != null && currentAudio.isPlaying) ||
+                return (currentAudio != null && (currentAudio.isPlaying || currentAudio.IsPaused())) ||
                        (currentInteraction != null && currentInteraction.state.Equals(PlayState.Playing));
             }
         }

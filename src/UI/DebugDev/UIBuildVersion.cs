@@ -32,14 +32,13 @@ namespace AudioGame.UI.DebugDev
 			// Text is written only if the target is active, which DisplayOrHide ensures in Awake.
 			if(this.versionText != null && versionText.isActiveAndEnabled)
 			{
+				var prefix = label;
 				if (label.Length > 0)
 				{
-					// The colon is appended to the stored label, so each call adds another; a
-					// second call turns "Beta" into "Beta::".
-					label += ":";
+					prefix += ":";
 				}
 
-				versionText.text = label + " v" + Application.version;
+				versionText.text = prefix + " v" + Application.version;
 			}
 		}
 

@@ -25,12 +25,12 @@ namespace AudioGame.UI.DebugDev
 
 			this.touchJoysticks = this.canvasInputs.Find(input =>
 			{
-				return input.GetComponentInChildren<UIVirtualJoystick>() != null;
+				return input.GetComponentInChildren<UIVirtualJoystick>(true) != null;
 			});
 
 			this.touchZones = this.canvasInputs.Find(input =>
 			{
-				return input.GetComponentInChildren<UIVirtualTouchZone>() != null;
+				return input.GetComponentInChildren<UIVirtualTouchZone>(true) != null;
 			});
 
 			this.dropdown = GetComponentInChildren<Dropdown>();

@@ -104,13 +104,7 @@ namespace AudioGame.UI.Menus
 			// Save all textbox settings value on memory cache
 			else if (selectableItem is InputField textBox)
 			{
-				// Replacing the event drops every existing listener, including the MarkAsDirty
-				// subscription, and the text is saved only on later edits, not now.
-				textBox.onValueChanged = new InputField.OnChangeEvent();
-				textBox.onValueChanged.AddListener(value =>
-				{
-					PlayerPrefs.SetString(textBox.transform.parent.name, value);
-				});
+				PlayerPrefs.SetString(textBox.transform.parent.name, textBox.text);
 			}
 		}
 

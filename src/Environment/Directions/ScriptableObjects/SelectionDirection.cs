@@ -106,12 +106,11 @@ namespace AudioGame.Environment.Directions.ScriptableObjects
 
                     outputPorts.Add(sourceNodePort);
 
-                    // If has more than two options, order the ports by AreaNode's order
+                    // If has more than one option, order the linked exits and the back port by the
+                    // orientations
                     if (outputPorts.Count > 1)
                     {
-                        // Rebuilds the list from the area's outputs in orientation order,
-                        // replacing the list that held the added source port.
-                        outputPorts = currentArea.GetOutputPortsInOrder(orientationsOrder).ToList();
+                        outputPorts = outputPorts.OrderBy((port) => orientationsOrder.FindIndex((orientation) => orientation.direction == port.fieldName)).ToList();
                     }
 
                     // Add back port
