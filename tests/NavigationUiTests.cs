@@ -54,8 +54,10 @@ namespace AudioGame.Tests
             Assert.Same(nodes[0], MainScene.Player.CurrentAreaNode);
         }
 
-        [Fact]
-        public void AtAMiddleNodeNextOffersTheWayBackAndGoTakesIt()
+        [Theory]
+        [InlineData(true, "Hall", 0)]
+        [InlineData(false, "Corridor", 1)]
+        public void AtAMiddleNodeBothWaysOfferTheWayBackAndGoTakesTheLatestChoice(bool previous, string area, int node)
         {
             Game.Start();
             var nodes = MainScene.Graph.nodes;
@@ -70,11 +72,33 @@ namespace AudioGame.Tests
             Assert.Contains("[Audio] play Direction back", Game.Heard());
             MainScene.Send("next");
             Assert.Contains("[Audio] play Direction front", Game.Heard());
-            MainScene.Send("previous");
+            if (previous)
+            {
+                MainScene.Send("previous");
+                Assert.Contains("[Audio] play Direction back", Game.Heard());
+            }
             MainScene.Send("go");
 
+            Assert.Contains("[Timeline] play " + area, Game.Heard());
+            Assert.Same(nodes[node], MainScene.Player.CurrentAreaNode);
+        }
+
+        [Fact]
+        public void AtADeadEndPreviousOffersTheWayBackAndANewNodeStartsWithNothingChosen()
+        {
+            Game.Start();
+            MainScene.Send("next");
+            MainScene.Send("go");
+            Game.Heard();
+
+            MainScene.Send("previous");
+            Assert.Contains("[Audio] play Direction back", Game.Heard());
+            MainScene.Send("go");
             Assert.Contains("[Timeline] play Hall", Game.Heard());
-            Assert.Same(nodes[0], MainScene.Player.CurrentAreaNode);
+            MainScene.Send("go");
+
+            Assert.DoesNotContain("[Timeline] play", Game.Heard());
+            Assert.Same(MainScene.Graph.nodes[0], MainScene.Player.CurrentAreaNode);
         }
 
         [Fact]

@@ -802,8 +802,8 @@ namespace AudioGame.Player
         public virtual void ConfirmAction()
         {
             var destinationNode = SelectedDestination.Item2;
-            // A pending back destination overrides the selected one and is used only once, because
-            // it is cleared before the move.
+            // A pending back destination, set when the latest choice was the way back, overrides the
+            // selected one and is used only once, because it is cleared before the move.
             if (BackDestination.Item2 != null)
             {
                 destinationNode = BackDestination.Item2;
@@ -819,11 +819,13 @@ namespace AudioGame.Player
                 if (areaNode.AreaObject != null)
                 {
                     // CurrentAreaNode changes only in the transition's callback, so until the
-                    // callback runs, direction queries still use the old node. Nodes of other
+                    // callback runs, direction queries still use the old node. The callback also
+                    // clears the choice, so each node starts with nothing chosen. Nodes of other
                     // types, and areas without an Area object, are ignored.
                     areaNode.AreaObject.PlayTransition(_ => 
                     {
                         CurrentAreaNode = areaNode;
+                        SelectedDestination = default;
                     });
                 }
             }
@@ -837,8 +839,10 @@ namespace AudioGame.Player
                 return;
             }
 
-            // The result replaces SelectedDestination, so ConfirmAction always uses the most
-            // recently informed direction.
+            // The result replaces SelectedDestination, and a pending way back is dropped until the
+            // back port is played again, so ConfirmAction always uses the most recently informed
+            // direction.
+            BackDestination = default;
             SelectedDestination = selectionDirection.InformOrientation(CurrentAreaNode, this, orientations);
         }
 

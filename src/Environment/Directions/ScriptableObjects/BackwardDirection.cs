@@ -23,29 +23,23 @@ namespace AudioGame.Environment.Directions.ScriptableObjects
         public override (string direction, BaseNode destination) InformOrientation(AreaNode currentArea, ListenController player, List<OrientationDirection> orientationsOrder = null)
         {
             var outputPorts = currentArea.GetOutputPortsWithConnections(orientationsOrder).ToList();
-            // With nothing selected yet, the first connected exit is chosen.
+            // Adds the incoming link as a "back" choice, as the forward direction does.
+            AddReturn(ref outputPorts, currentArea, orientationsOrder);
+            // With nothing selected yet, the first choice is chosen.
             int newRefIndex = 0;
 
             if (player.SelectedDestination.destination != null)
             {
-                // If the current selection is not among the exits the index is -1, and stepping
+                // If the current selection is not among the choices the index is -1, and stepping
                 // back takes it to the wrap branch.
                 newRefIndex = outputPorts.FindIndex((port) => port.fieldName == player.SelectedDestination.direction);
                 newRefIndex--;
 
-                // If the index is invalid, should play the las option
+                // If the index is invalid, should play the last option; with no choices nothing is
+                // played.
                 if (newRefIndex < 0)
                 {
-                    var lastPort = outputPorts.LastOrDefault();
-                    if (lastPort != null)
-                    {
-                        // With no connected exits the selection stays as it was, and its direction
-                        // is replayed anyway.
-                        player.SelectedDestination = (lastPort.fieldName, lastPort.GetConnection()?.inputNode);
-                    }
-                    
-                    PlayDirection(player.SelectedDestination.direction, player.transform.position, orientationsOrder);
-                    return player.SelectedDestination;
+                    newRefIndex = outputPorts.Count - 1;
                 }
             }
 
