@@ -162,14 +162,16 @@ public class RubroBehaviour : MonoBehaviour
 
     IEnumerator GameOver()
     {
-        OnGameOver?.Invoke();
-        // The flag guard lets only one ending run, though OnGameOver has already fired.
-        if (!hasChaseStarted)
+        // The flag guard lets only one ending run and tell it; a forced approach has stopped the
+        // chase ticking but still ends in game over.
+        if (!hasChaseStarted && !isForcedMove)
         {
             Debug.LogError("[Rubro] Cancel Game Over as another ending condition has already been called.");
             yield break;
         }
         hasChaseStarted = false;
+        isForcedMove = false;
+        OnGameOver?.Invoke();
         if (Debug.isDebugBuild)
             Debug.LogError("[Rubro] Game Over");
         AudioRef?.ChangeRubroState((int)RubroState.GAMEOVER, areaPath.Count);
@@ -305,11 +307,14 @@ public class RubroBehaviour : MonoBehaviour
     IEnumerator DestroyRubro()
     {
         hasChaseStarted = false;
+        isForcedMove = false;
         if (Debug.isDebugBuild)
             Debug.LogError("[Rubro] Player Escaped");
 
         AudioRef?.ChangeRubroState((int)RubroState.ESCAPE, areaPath.Count);
-        yield return new WaitWhile(() => { return AudioRef.IsPlaying; });
+        yield return new WaitWhile(() => { return AudioRef != null && AudioRef.IsPlaying; });
+        timer.DestroySelf();
+        movementTimer.DestroySelf();
         Destroy(gameObject);
     }
 
@@ -369,7 +374,7 @@ public class CountDownTimer
         DestroySelf();
     }
 
-    protected void DestroySelf()
+    public virtual void DestroySelf()
     {
         isDestroyed = true;
     }
@@ -402,10 +407,9 @@ public class RubroMovementTimer : CountDownTimer
 
 
     /// <summary>
-    /// This hides, not overrides, the base method, so the base Update still calls
-    /// CountDownTimer.DestroySelf.
+    /// This overrides the base method, so a timer that fires in Update also leaves the static hook.
     /// </summary>
-    private void DestroySelf()
+    public override void DestroySelf()
     {
         if (uiText != null)
             uiText.transform.parent.gameObject.SetActive(false);
@@ -457,7 +461,7 @@ public class RubroTimer : CountDownTimer
         return true;
     }
 
-    private void DestroySelf()
+    public override void DestroySelf()
     {
         if (uiText != null)
         {

@@ -208,15 +208,16 @@ namespace AudioGame.Tests
         }
 
         [Fact]
-        public void FMODExtensionsListParametersAndTheLabelAtEachParameterIndex()
+        public void FMODExtensionsListParametersAndTheLabelOfEachParametersValue()
         {
             Game.Reset();
             RuntimeManager.DeclareEvent("event:/Test", 1, null, null, ("A", new[] { "a0", "a1" }), ("B", new[] { "b0", "b1" }));
             EventInstance instance = RuntimeManager.CreateInstance(Event("event:/Test"));
             EventInstance none = default;
+            instance.setParameterByName("A", 1);
 
             Assert.Equal(new[] { "A", "B" }, instance.GetDescriptions().Select(d => d.parameterDescription.name));
-            Assert.Equal(new[] { "a0", "b1" }, instance.GetParameterLabels());
+            Assert.Equal(new[] { "a1", "b0" }, instance.GetParameterLabels());
             Assert.Empty(none.GetDescriptions());
         }
 

@@ -49,6 +49,7 @@ namespace AudioGame.Tests
             int description = heard.IndexOf($"[FMOD] play event:/{area}/Description");
             Assert.InRange(description, 0, heard.IndexOf("[FMOD] play " + firstChoice));
             Assert.Equal((float)terrain, Global("terrain"));
+            Assert.Equal(area, ((Area)MainScene.Player.Get("currentArea")).name);
         }
 
         [Fact]
@@ -101,15 +102,17 @@ namespace AudioGame.Tests
             Assert.Equal(2, save.playerChoice);
         }
 
-        [Fact]
-        public void DirectionHintPlaysTheOrientationOfTheFacing()
+        [Theory]
+        [InlineData(180f, 2)]
+        [InlineData(359.99f, 0)]
+        public void DirectionHintPlaysTheOrientationOfTheFacing(float yaw, int direction)
         {
             Game.Start();
-            MainScene.Player.transform.eulerAngles = new Vector3(0, 180, 0);
+            MainScene.Player.transform.eulerAngles = new Vector3(0, yaw, 0);
 
             MainScene.Send("hint");
 
-            Assert.Contains("[FMOD] play event:/UI/Orientation (player_direction=2)", Game.Heard());
+            Assert.Contains($"[FMOD] play event:/UI/Orientation (player_direction={direction})", Game.Heard());
         }
 
         [Fact]

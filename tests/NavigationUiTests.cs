@@ -101,10 +101,17 @@ namespace AudioGame.Tests
             Assert.Same(MainScene.Graph.nodes[0], MainScene.Player.CurrentAreaNode);
         }
 
-        [Fact]
-        public void GoToTheCorridorPlaysItsArrivalAndMovesTheNode()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void GoToTheCorridorPlaysItsArrivalAndMovesTheNode(bool reenabled)
         {
             Game.Start();
+            if (reenabled)
+            {
+                MainScene.Corridor.gameObject.SetActive(false);
+                MainScene.Corridor.gameObject.SetActive(true);
+            }
             Game.Heard();
 
             MainScene.Send("next");
@@ -112,6 +119,20 @@ namespace AudioGame.Tests
 
             Assert.Contains("[Timeline] play Corridor", Game.Heard());
             Assert.Same(MainScene.Graph.nodes[1], MainScene.Player.CurrentAreaNode);
+        }
+
+        [Fact]
+        public void EachTransitionRunsOnlyItsOwnCallback()
+        {
+            Game.Start();
+            var finished = new List<string>();
+
+            MainScene.Corridor.PlayTransition(_ => finished.Add("first"));
+            Host.RunSeconds(2);
+            MainScene.Corridor.PlayTransition(_ => finished.Add("second"));
+            Host.RunSeconds(2);
+
+            Assert.Equal(new[] { "first", "second" }, finished);
         }
 
         [Fact]

@@ -25,11 +25,15 @@ namespace AudioGame.Tests
         }
 
         // Game.Start, then the Corridor entered (Rubro spawned, chase from about 15 s), t = 12 s.
-        private static void EnterCorridor(double timeToEscape = 60, int distanceToEscape = 1)
+        private static void EnterCorridor(double timeToEscape = 60, int distanceToEscape = 1, double timeRemaining = 40, bool rubroAudio = true)
         {
             Game.Start();
-            ((GameObject)MainScene.Corridor.Get("rubroPrefab")).GetComponent<RubroBehaviour>()
-                .Set("timeToEscape", timeToEscape).Set("distanceToEscape", distanceToEscape);
+            var rubro = ((GameObject)MainScene.Corridor.Get("rubroPrefab")).GetComponent<RubroBehaviour>()
+                .Set("timeToEscape", timeToEscape).Set("distanceToEscape", distanceToEscape).Set("timeRemaining", timeRemaining);
+            if (!rubroAudio)
+            {
+                rubro.Set("audioRef", null);
+            }
             MainScene.Send("confirm");
         }
 
@@ -62,14 +66,29 @@ namespace AudioGame.Tests
         }
 
         [Fact]
-        public void MovingAwayFromTheRubroEscapesByDistanceAndRemovesIt()
+        public void WhenTheChaseTimeRunsOutTheRubroApproachesAndCatchesThePlayer()
         {
-            EnterCorridor();
+            // Chase from about 15 s with 5 s on the main timer, before the movement timer's 15 s.
+            EnterCorridor(timeRemaining: 5);
+            Host.RunSeconds(14);
+
+            string heard = Game.Heard();
+            Assert.Contains("[Timeline] play Rubro", heard);
+            Assert.Contains("[UAP] Game over", heard);
+            Assert.Equal((float)RubroState.GAMEOVER, Global("rubro"));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void MovingAwayFromTheRubroEscapesByDistanceAndRemovesIt(bool rubroAudio)
+        {
+            EnterCorridor(rubroAudio: rubroAudio);
             FleeToHall();
             Host.RunSeconds(3);
 
             Assert.Contains("[FMOD] play event:/Rubro/Escape", Game.Heard());
-            Assert.Equal((float)RubroState.ESCAPE, Global("rubro"));
+            Assert.Equal(rubroAudio, Global("rubro") == (float)RubroState.ESCAPE);
             Assert.Empty(Object.FindObjectsOfType<RubroBehaviour>());
         }
 
@@ -87,17 +106,24 @@ namespace AudioGame.Tests
         }
 
         [Fact]
-        public void WalkingBackIntoTheRubrosAreaIsCapture()
+        public void WalkingBackIntoTheRubrosAreaIsCaptureToldOnce()
         {
+            int told = 0;
+            System.Action tell = () => told++;
             EnterCorridor(distanceToEscape: 2);
             FleeToHall();
             Assert.Equal((float)RubroState.CHASE, Global("rubro"));
+            RubroBehaviour.OnGameOver += tell;
 
             MainScene.Player.FinishedInteraction(MainScene.Corridor);
             Host.RunSeconds(1);
+            Area.RubroStateAfterPlayerMovement(MainScene.Corridor, MainScene.Player.transform);
+            Host.RunSeconds(1);
+            RubroBehaviour.OnGameOver -= tell;
 
             Assert.Equal((float)RubroState.GAMEOVER, Global("rubro"));
             Assert.Contains("[FMOD] play event:/Rubro/Defeat", Game.Heard());
+            Assert.Equal(1, told);
         }
 
         [Fact]

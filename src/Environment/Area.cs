@@ -138,6 +138,11 @@ namespace AudioGame.Environment
             if(ListenController.OnPlayerConfirmInteraction == null) {
                 ListenController.OnPlayerConfirmInteraction += ConfirmationSound;
             }
+
+            // OnDisable clears the director, so a re-enabled area finds it again.
+            if(playableDirector == null) {
+                playableDirector = GetComponent<PlayableDirector>();
+            }
         }
         
         void OnDisable() {
@@ -153,8 +158,7 @@ namespace AudioGame.Environment
             ListenController.OnDirectionHint -= HintDirection;
             ListenController.OnPlayerConfirmInteraction -= ConfirmationSound;
 
-            // Awake does not run again on re-enable, so after this the director stays null and
-            // PlayTransition does nothing.
+            // Awake does not run again on re-enable, so OnEnable looks the director up again.
             playableDirector = null;
         }
 
@@ -468,9 +472,10 @@ namespace AudioGame.Environment
 
             yield return new WaitWhile(() => area.AudioRef.IsPlaying);
             if (area.isFinalArea) {
-                // Falls through after loading credits, so the finished event still fires with the
-                // button.
+                // The final area loads the credits and never raises OnSkipFromInteractionFinished.
                 Singleton<SceneLoaderManager>.Instance.Load(area.creditsScene.sceneReference.ScenePath);
+
+                yield break;
             }
             else if(button == null) {
                 yield break;
@@ -482,13 +487,16 @@ namespace AudioGame.Environment
         public virtual void PlayTransition(Action<PlayableDirector> onFinish = null) {
             if(playableDirector != null) {
                 playableDirector.Play();
-                // A new handler is added on each call and never removed, so earlier callbacks also
-                // run on later stops.
-                playableDirector.stopped += (PlayableDirector director) => {
+                // Each handler removes itself on the stop it handles, so a later call does not run
+                // earlier callbacks again.
+                Action<PlayableDirector> handler = null;
+                handler = (PlayableDirector director) => {
                     if (director.state != PlayState.Playing) {
+                        director.stopped -= handler;
                         onFinish?.Invoke(director);
                     }
                 };
+                playableDirector.stopped += handler;
             }
         }
 

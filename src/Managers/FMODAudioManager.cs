@@ -758,9 +758,9 @@ namespace AudioGame.Managers
             // Unload other languages localized bank
             foreach(var localizedBank in localizedBanks)
             {
-                // Keys are lowercase culture codes. Because "pt" and "pt-br" share a bank,
-                // changing locale between them can unload and then reload the same bank.
-                if(localizedBank.Key != locale.Identifier.Code.ToLower() && FMODUnity.RuntimeManager.HasBankLoaded(localizedBank.Value))
+                // Keys are lowercase culture codes. A bank the new locale uses stays loaded, even
+                // under another key, as "pt" and "pt-br" share one.
+                if(localizedBank.Value != localizedBanks.GetValueOrDefault(locale.Identifier.Code.ToLower()) && FMODUnity.RuntimeManager.HasBankLoaded(localizedBank.Value))
                 {
                     FMODUnity.RuntimeManager.UnloadBank(localizedBank.Value);
                 }

@@ -340,11 +340,15 @@ namespace AudioGame.Managers
         /// </summary>
         protected virtual PauseGroupsAction ResumeState()
         {
-            // Reverse paused and last state
-            var tempState = lastGameState;
-            // Swaps the states, so after a resume lastGameState is PAUSED.
-            lastGameState = gameState;
-            gameState = tempState;
+            // Reverse paused and last state; a resume while not paused (e.g. after game over)
+            // changes nothing.
+            if(CurrentGameState == GameState.PAUSED)
+            {
+                var tempState = lastGameState;
+                // Swaps the states, so after a resume lastGameState is PAUSED.
+                lastGameState = gameState;
+                gameState = tempState;
+            }
 
             return PauseGroupsAction.RESUME;
         }

@@ -36,10 +36,10 @@ namespace AudioGame.MiddlewareExtensions
         public static List<string> GetParameterLabels(this ref EventInstance eventInstance)
         {
             var descriptions = eventInstance.GetDescriptions();
-            int index = 0;
-            // The label index goes up once per parameter, so parameter i is asked for its label i,
-            // e.g. the third parameter gives label 2.
-            return descriptions.Select(description => { description.eventDescription.getParameterLabelByID(description.parameterDescription.id, index, out var label); ++index; return label; }).ToList();
+            var instance = eventInstance;
+            // Each parameter is asked for the label of its current value on this instance; a
+            // parameter without that label gives null.
+            return descriptions.Select(description => { instance.getParameterByName(description.parameterDescription.name, out float value); description.eventDescription.getParameterLabelByID(description.parameterDescription.id, (int)value, out var label); return label; }).ToList();
         }
     }
 }

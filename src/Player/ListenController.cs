@@ -279,10 +279,10 @@ namespace AudioGame.Player
             {
                 BlockPlayer();
 
-                // Rotation is snapped to a quarter turn and truncated toward zero, so the index
-                // follows the order of the orientations list. For example, a yaw of 179.9 gives
-                // (int)179.9 / 90 = 1, which is "right". A yaw of 270 gives 3, which is "left".
-                var directionIndex = (int) gameObject.transform.rotation.eulerAngles.y / 90;
+                // Rotation is rounded to the nearest quarter turn, so the index follows the order
+                // of the orientations list. For example, a yaw of 179.9 gives 2, which is "back",
+                // and a yaw of 359.9 wraps to 0, which is "front".
+                var directionIndex = Mathf.RoundToInt(gameObject.transform.rotation.eulerAngles.y / 90f) % 4;
                 OnDirectionHint?.Invoke(currentArea, directionIndex);
             }
         }
@@ -580,11 +580,12 @@ namespace AudioGame.Player
             visitedAreas = new Stack<Area>();
 
             // This local variable hides the field. A node from the graph takes priority over the
-            // Area assigned in the inspector.
+            // Area assigned in the inspector, and replaces it in the field.
             Area currentArea = this.currentArea;
 
             if (CurrentAreaNode != null)
             {
+                this.currentArea = CurrentAreaNode.AreaObject;
                 visitedAreas.Push(CurrentAreaNode.AreaObject);
             }
             else if (currentArea != null)

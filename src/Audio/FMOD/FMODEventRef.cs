@@ -89,9 +89,14 @@ namespace AudioGame.Audio.FMOD
             return audioListener != null;
         }
 
+        /// <summary>
+        /// Looks at the first entry of the type without creating an instance, so currentAudio is
+        /// left alone.
+        /// </summary>
         public bool ContainsType(InteractableElementType interactionType)
         {
-            return GetInteractableAudio(interactionType).isValid();
+            FMODEvent action = GetInteractables(interactionType).FirstOrDefault();
+            return action != null && !action.EventData.GetOptionEvent().IsNull;
         }
 
         public int TypeCount(InteractableElementType interactionType)
@@ -244,7 +249,7 @@ namespace AudioGame.Audio.FMOD
 
         private void StartAudio()
         {
-            var result = new EVENT_CALLBACK(FMODIdleBehavior.VOCallback);
+            var result = FMODIdleBehavior.VOCallbackHandle;
 
             // The event is placed at the listener's position, so it sounds centred and is not
             // attenuated by distance.
@@ -517,11 +522,11 @@ namespace AudioGame.Audio.FMOD
             }
         }
 
-        private void ResumeFromTimeline(PlayableDirector _)
+        private void ResumeFromTimeline(PlayableDirector director)
         {
             // Unsubscribe first so the handler does not build up when the same director is played
-            // again.
-            currentInteraction.stopped -= ResumeFromTimeline;
+            // again; it is removed from the director that stopped, not a newer current one.
+            director.stopped -= ResumeFromTimeline;
             currentInteraction = null;
         }
     }

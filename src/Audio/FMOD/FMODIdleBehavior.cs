@@ -13,6 +13,12 @@ namespace AudioGame.Audio.FMOD
 
         EventInstance currentAudio;
 
+        /// <summary>
+        /// The callback handed to FMOD, held for as long as the game runs so native code never calls
+        /// a collected delegate.
+        /// </summary>
+        public static readonly EVENT_CALLBACK VOCallbackHandle = new EVENT_CALLBACK(VOCallback);
+
         void Start()
         {
             StartIdleBehavior();
@@ -38,7 +44,7 @@ namespace AudioGame.Audio.FMOD
             RuntimeManager.AttachInstanceToGameObject(currentAudio, transform);
 
             //aloca funcao que faz print
-            var result = new EVENT_CALLBACK(VOCallback);
+            var result = VOCallbackHandle;
 
             currentAudio.getDescription(out var desc);
             // The callback is set on both the description and the instance, so programmer sounds

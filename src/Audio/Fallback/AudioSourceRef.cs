@@ -57,7 +57,7 @@ namespace AudioGame.Audio.Fallback
             get { return AudioListener.pause || (currentAudio != null && currentAudio.IsPaused()); }
         }
 
-        public PlayableDirector CurrentInteraction { get; protected set; }
+        public PlayableDirector CurrentInteraction { get { return currentInteraction; } protected set { currentInteraction = value; } }
 
         /// <summary>
         /// Validate runs before InitComponents. Play and PlayRubroIntro later rely on the listener
@@ -348,14 +348,14 @@ namespace AudioGame.Audio.Fallback
         }
 
         /// <summary>
-        /// Unsubscribes first so that the Stop calls below cannot re-enter this handler.
+        /// Unsubscribes first so that the Stop call below cannot re-enter this handler. Only the
+        /// director that stopped is touched, even when a newer cutscene is current.
         /// </summary>
         private void ResumeFromTimeline(PlayableDirector director)
         {
-            currentInteraction.stopped -= ResumeFromTimeline;
+            director.stopped -= ResumeFromTimeline;
 
             director.Stop();
-            currentInteraction.Stop();
 
             // Assumes the director's asset is a TimelineAsset. Any other playable asset makes this
             // cast throw.

@@ -148,8 +148,7 @@ namespace AudioGame.Extensions.Localization
                 asyncOperation.Completed += LogStringAsyncCallback;
                 return;
             }
-            // The result is used as a format string, so braces in a translation can make it throw.
-            Debug.LogFormat(asyncOperation.Result);
+            Debug.Log(asyncOperation.Result);
         }
 
         private static void LogWarningStringAsyncCallback(AsyncOperationHandle<string> value)
@@ -159,7 +158,7 @@ namespace AudioGame.Extensions.Localization
                 value.Completed += LogWarningStringAsyncCallback;
                 return;
             }
-            Debug.LogWarningFormat(value.Result);
+            Debug.LogWarning(value.Result);
         }
         #endregion // Private Methods
     }

@@ -126,7 +126,7 @@ namespace AudioGame.UI.Menus
 				return;
 			}
 
-			foreach (var item in this.settingsItems)
+			foreach (var item in items)
 			{
 				this.PopulateValueFrom(item, changeValuesWhenStart);
 			}
