@@ -160,8 +160,9 @@ namespace AudioGame.UI.Menus
 		/// </summary>
 		protected virtual void SubscribeListeners()
 		{
-			// Subscribed on every enable but removed only in OnDestroy, so each enable without a
-			// destroy adds another handler.
+			// Subscribed on every enable but removed only in OnDestroy, so the handler of an earlier
+			// enable is removed first.
+			LocalizationSettings.SelectedLocaleChanged -= this.SaveLocaleOnEditor;
 			LocalizationSettings.SelectedLocaleChanged += this.SaveLocaleOnEditor;
 		}
 
@@ -170,6 +171,8 @@ namespace AudioGame.UI.Menus
 		/// </summary>
 		protected virtual void UnSubscribeListeners()
 		{
+			LocalizationSettings.SelectedLocaleChanged -= this.SaveLocaleOnEditor;
+
 			// Only active buttons are found here, and all their click and string listeners are
 			// cleared, including ones assigned in the inspector.
 			var buttons = this.GetComponentsInChildren<Button>();
@@ -188,8 +191,6 @@ namespace AudioGame.UI.Menus
 					localizeStringEvent.OnUpdateString.RemoveAllListeners();
 				}
 			}
-
-			LocalizationSettings.SelectedLocaleChanged -= this.SaveLocaleOnEditor;
 		}
 
 		/// <summary>
