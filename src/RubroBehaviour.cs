@@ -8,7 +8,6 @@ using AudioGame.Player;
 using AudioGame.Environment;
 using AudioGame.Audio;
 using UnityEngine.Timeline;
-using ns = System;
 
 /// <summary>
 /// Follows the player area by area: a main countdown forces the final approach, a movement timer
@@ -387,11 +386,11 @@ public class RubroMovementTimer : CountDownTimer
         RubroBehaviour.TimeLeftAfterMovementSuspended += GetTimeLeft;
         // A "RubroUI"-tagged object with a first child must exist in every build; only the debug
         // display depends on isDebugBuild.
-        var go = GameObject.FindWithTag("RubroUI").transform.GetChild(0);
+        var panel = GameObject.FindWithTag("RubroUI").transform.GetChild(0);
         if (Debug.isDebugBuild)
         {
-            go.gameObject.SetActive(true);
-            uiText = go.GetComponentsInChildren<UnityEngine.UI.Text>()[1];
+            panel.gameObject.SetActive(true);
+            uiText = panel.GetComponentsInChildren<UnityEngine.UI.Text>()[1];
         }
     }
 
@@ -428,11 +427,11 @@ public class RubroTimer : CountDownTimer
         this.targetTimeAction = targetTimeAction;
         this.targetTime = targetTime;
         isPaused = false;
-        var go = GameObject.FindWithTag("RubroUI").transform.GetChild(1);
+        var panel = GameObject.FindWithTag("RubroUI").transform.GetChild(1);
         if (Debug.isDebugBuild)
         {
-            go.gameObject.SetActive(true);
-            uiText = go.GetComponentsInChildren<UnityEngine.UI.Text>()[1];
+            panel.gameObject.SetActive(true);
+            uiText = panel.GetComponentsInChildren<UnityEngine.UI.Text>()[1];
         }
         RubroBehaviour.HasPlayerEscapedRubroByTime += VerifyTimer;
         RubroBehaviour.OnPauseAndIncrementRubroTimer += PauseAndIncrementTimer;

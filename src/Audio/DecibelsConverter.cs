@@ -34,7 +34,7 @@ namespace AudioGame.Audio
         [ObsoleteAttribute("Avoid use this, because some audio middlewares use scale volumes between 0.0 and 1.0. Prefer use PercentageToDecimal()")]
         public virtual Dictionary<float, float> GenerateSequence()
         {
-            var currentDecimals = 0f;
+            var currentDecibels = 0f;
             var currentValue = 100f;
             // Keys run 100, 95, ... 0, with 100 at 0 dB and each later step 4 dB lower, so 95 is
             // -4 and 0 is -80.
@@ -42,15 +42,15 @@ namespace AudioGame.Audio
             {
                 if (currentValue < 100)
                 {
-                    currentDecimals += decibelsProportion.decibels;
+                    currentDecibels += decibelsProportion.decibels;
                 }
                 else if(currentValue == 0)
                 {
-                    currentDecimals = 80;
+                    currentDecibels = 80;
                 }
 
                 // Calling this twice throws, as Add rejects keys already present.
-                sequence.Add(currentValue, currentDecimals);
+                sequence.Add(currentValue, currentDecibels);
                 currentValue -= decibelsProportion.range;
             }
 

@@ -640,8 +640,8 @@ namespace AudioGame.Managers
                     // "bus:/Music_Master/Examples".
                     busPath += "/" + SUBGROUP_SAMPLES;
 
-                    Bus busMidd = FMODUnity.RuntimeManager.GetBus(busPath);
-                    busMidd.stopAllEvents(STOP_MODE.ALLOWFADEOUT);
+                    Bus samplesBus = FMODUnity.RuntimeManager.GetBus(busPath);
+                    samplesBus.stopAllEvents(STOP_MODE.ALLOWFADEOUT);
                 }
                 catch(FMODUnity.BusNotFoundException)
                 {

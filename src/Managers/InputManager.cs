@@ -135,9 +135,8 @@ namespace AudioGame.Managers
         {
             if (context.performed)
             {
-                // Despite the name, this is true when a popup other than the pause menu itself is
-                // open.
-                bool hasSubMenuOpened = UIManager.Instance.IsPauseMenuOpened;
+                // True when a popup other than the pause menu itself is open.
+                bool hasSubMenuOpened = UIManager.Instance.IsSubMenuOpened;
                 // Back unpauses only in the Main scene, with no other popup open and the game
                 // paused; in every other case it closes the topmost popup instead.
                 if (SceneExtensions.IsMainScene("Main") && !hasSubMenuOpened && gameManager != null && gameManager.IsPaused)

@@ -60,31 +60,31 @@ namespace AudioGame.Managers
             get
             {
                 // A locale the player saved earlier wins over the system setting.
-                Locale systemLocale = PlayerLocale?.GetStartupLocale(LocalizationSettings.AvailableLocales);
-                if (systemLocale == null)
+                Locale locale = PlayerLocale?.GetStartupLocale(LocalizationSettings.AvailableLocales);
+                if (locale == null)
                 {
-                    systemLocale = SystemLocale.GetStartupLocale(LocalizationSettings.AvailableLocales);
+                    locale = SystemLocale.GetStartupLocale(LocalizationSettings.AvailableLocales);
 
                     // Forcing applies only to the system fallback, never to a locale the player
                     // chose.
-                    if (forcePtBrLanguage && systemLocale != null)
+                    if (forcePtBrLanguage && locale != null)
                     {
                         // Matches on code prefix, so "pt", "pt-PT" and "pt-br" all pass.
-                        if (systemLocale.Identifier.Code.StartsWith("pt")) // is Portuguese any? 
+                        if (locale.Identifier.Code.StartsWith("pt")) // is Portuguese any? 
                         {
                             // The check is case sensitive, so a code ending in "BR" is still
                             // swapped for pt-br.
-                            if (!systemLocale.Identifier.Code.EndsWith("br")) // but not brazilian? then force to be pt-br
+                            if (!locale.Identifier.Code.EndsWith("br")) // but not brazilian? then force to be pt-br
                             {
                                 LocaleIdentifier id = new LocaleIdentifier("pt-br");
                                 // Returns null when pt-br is not among the available locales, and
                                 // LoadLanguage then changes nothing.
-                                systemLocale = LocalizationSettings.AvailableLocales.GetLocale(id);
+                                locale = LocalizationSettings.AvailableLocales.GetLocale(id);
                             }
                         }
                     }
                 }
-                return systemLocale;
+                return locale;
             }
         }
 
@@ -157,10 +157,10 @@ namespace AudioGame.Managers
         {
             // The screen reader gets the locale name with the parenthesised part cut off, e.g.
             // "English (United States)" becomes "English".
-            string code = locale.GetEntryName();
-            if (!string.IsNullOrEmpty(code))
+            string languageName = locale.GetEntryName();
+            if (!string.IsNullOrEmpty(languageName))
             {
-                UAP_AccessibilityManager.SetLanguage(code);
+                UAP_AccessibilityManager.SetLanguage(languageName);
             }
         }
         #endregion // Language methods

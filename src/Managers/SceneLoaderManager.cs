@@ -93,14 +93,14 @@ namespace AudioGame.Managers
         {
             if (loadingIndicator == null) return;
 
-            GameObject p = loadingIndicator;
+            GameObject indicator = loadingIndicator;
 
             // A prefab is instantiated on every call, while a scene object is reused.
-            if (loadingIndicator.IsPrefab()) p = Instantiate(loadingIndicator);
+            if (loadingIndicator.IsPrefab()) indicator = Instantiate(loadingIndicator);
 
-            p.SetActive(true);
+            indicator.SetActive(true);
 
-            if (p.TryGetComponent(out UAP.AccessibleLabel label))
+            if (indicator.TryGetComponent(out UAP.AccessibleLabel label))
             {
                 // Puts the loading label in screen reader focus so the loading state is announced.
                 label.SelectItem(false);

@@ -56,7 +56,7 @@ namespace AudioGame.Managers
         /// <summary>
         /// Is any submenu opened?
         /// </summary>
-        public bool IsPauseMenuOpened => HasSubMenuOpened((menu) => menu is not PauseMenu);
+        public bool IsSubMenuOpened => HasSubMenuOpened((menu) => menu is not PauseMenu);
         #endregion // Properties
 
         #region MonoBehaviour

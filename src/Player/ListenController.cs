@@ -802,12 +802,12 @@ namespace AudioGame.Player
         /// </summary>
         public virtual void ConfirmAction()
         {
-            var destinationNode = SelectedDestination.Item2;
+            var destinationNode = SelectedDestination.destination;
             // A pending back destination, set when the latest choice was the way back, overrides the
             // selected one and is used only once, because it is cleared before the move.
-            if (BackDestination.Item2 != null)
+            if (BackDestination.destination != null)
             {
-                destinationNode = BackDestination.Item2;
+                destinationNode = BackDestination.destination;
                 BackDestination = default;
             }
             MoveTo(destinationNode);

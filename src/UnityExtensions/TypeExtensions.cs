@@ -22,10 +22,10 @@ namespace AudioGame.UnityExtensions {
         public static FieldInfo GetGameObjectField(this System.Type type) {
             // Private fields are included here, unlike the property lookup, so serialized private
             // references are found.
-            var props = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
-            if (props.Length > 0) {
-                return props.FirstOrDefault(field => field.FieldType.IsGameObjectOrBehaviour());
+            if (fields.Length > 0) {
+                return fields.FirstOrDefault(field => field.FieldType.IsGameObjectOrBehaviour());
             }
 
             return null;

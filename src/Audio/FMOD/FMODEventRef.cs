@@ -380,20 +380,20 @@ namespace AudioGame.Audio.FMOD
             foreach (FMODEvent evt in evts)
             {
                 bool setActiveState = true;
-                foreach (FMODOptionCondition atr in evt.Conditions)
+                foreach (FMODOptionCondition condition in evt.Conditions)
                 {
                     float finalParamCurr, finalParamTarget;
-                    RuntimeManager.StudioSystem.getParameterByName(atr.parameter, out finalParamCurr, out finalParamTarget);
+                    RuntimeManager.StudioSystem.getParameterByName(condition.parameter, out finalParamCurr, out finalParamTarget);
                     // Conditions are ANDed and compared against the parameter's final (target)
                     // value. An unknown comparison counts as false, and the loop stops at the
                     // first failure.
-                    setActiveState &= atr.comparison == ComparisonEnum.EQUAL ? finalParamTarget == atr.target :
-                        (atr.comparison == ComparisonEnum.LESSER ? finalParamTarget < atr.target : atr.comparison == ComparisonEnum.BIGGER && finalParamTarget > atr.target);
+                    setActiveState &= condition.comparison == ComparisonEnum.EQUAL ? finalParamTarget == condition.target :
+                        (condition.comparison == ComparisonEnum.LESSER ? finalParamTarget < condition.target : condition.comparison == ComparisonEnum.BIGGER && finalParamTarget > condition.target);
                     if (!setActiveState) break;
                 }
 
-                var iedObject = evt.EventData.GetGameObject();
-                if (iedObject != null) iedObject.SetActive(setActiveState);
+                var interactionObject = evt.EventData.GetGameObject();
+                if (interactionObject != null) interactionObject.SetActive(setActiveState);
             }
         }
 
@@ -445,11 +445,11 @@ namespace AudioGame.Audio.FMOD
         {
             // Example: exit 3, orientation 0 gives -3, which is odd, so 4 is added to get 1; exit
             // 0, orientation 2 gives |-2| = 2.
-            int shortestlDirecion = exitSelected - orientation;
+            int shortestDirection = exitSelected - orientation;
 
             int normalizedDirection;
-            if (Mathf.Abs(shortestlDirecion) % 2 == 0) { normalizedDirection = Mathf.Abs(shortestlDirecion); } // check if rotation is on the X axis or not
-            else { normalizedDirection = shortestlDirecion < 0 ? shortestlDirecion + 4 : shortestlDirecion; } // check whether to rotate clockwise, and normalize rotation by shifting it
+            if (Mathf.Abs(shortestDirection) % 2 == 0) { normalizedDirection = Mathf.Abs(shortestDirection); } // check if rotation is on the X axis or not
+            else { normalizedDirection = shortestDirection < 0 ? shortestDirection + 4 : shortestDirection; } // check whether to rotate clockwise, and normalize rotation by shifting it
 
             return normalizedDirection;
         }

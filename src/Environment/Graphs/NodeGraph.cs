@@ -122,22 +122,22 @@ namespace AudioGame.Environment.Graphs
             }
 
             var nodeCustomName = changes.nodeChanged.GetCustomName();
-            var spawnObjectLookup = sceneObjectRefs.FirstOrDefault((sceneRef) =>
+            var matchingRef = sceneObjectRefs.FirstOrDefault((sceneRef) =>
             {
                 // An area node also matches by its previous name, so renaming it updates the
                 // existing entry instead of adding a second one.
-                var parentNodeValidation = false;
+                var matchesLastName = false;
                 if (changes.nodeChanged is AreaNode areaNode)
                 {
-                    parentNodeValidation = areaNode.LastName == sceneRef.name;
+                    matchesLastName = areaNode.LastName == sceneRef.name;
                 }
 
                 // Matches on the node's type name or its custom name as well; the first matching
                 // entry is reused.
-                return parentNodeValidation || sceneRef.name == changes.nodeChanged.name || sceneRef.name == nodeCustomName;
+                return matchesLastName || sceneRef.name == changes.nodeChanged.name || sceneRef.name == nodeCustomName;
             });
 
-            if (spawnObjectLookup == null)
+            if (matchingRef == null)
             {
                 sceneObjectRefs.Add(new SceneReference()
                 {
@@ -149,9 +149,9 @@ namespace AudioGame.Environment.Graphs
             }
 
             // An existing entry is rebound to the node under its current custom name.
-            spawnObjectLookup.name = nodeCustomName;
-            spawnObjectLookup.gameObject = gameObjectNode;
-            spawnObjectLookup.node = changes.nodeChanged;
+            matchingRef.name = nodeCustomName;
+            matchingRef.gameObject = gameObjectNode;
+            matchingRef.node = changes.nodeChanged;
         }
     }
 
