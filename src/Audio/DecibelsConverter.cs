@@ -71,7 +71,7 @@ namespace AudioGame.Audio
         public virtual decimal PercentageToDecimal(float value)
         {
             // 55 becomes 0.55; rounded to two places.
-            return (decimal)Math.Round((double)(value / 100f), 2);
+            return (decimal)Math.Round(value / 100f, 2);
         }
 
         public virtual decimal DecimalToPercentage(float value)

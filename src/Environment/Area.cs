@@ -287,7 +287,7 @@ namespace AudioGame.Environment
         private string GetDirectionFromRotation(float rawRotation) {
             // Snaps to the nearest quarter turn: 270 gives 3 (Left), 315 rounds to 4 and wraps to
             // 0 (Front). Negative input gives a negative result and falls to Left.
-            var rotation = (int)Mathf.RoundToInt((rawRotation % 360f) / 90f) % 4;
+            var rotation = Mathf.RoundToInt((rawRotation % 360f) / 90f) % 4;
             string direction;
 
             switch (rotation) {
@@ -315,7 +315,7 @@ namespace AudioGame.Environment
 
             Vector3 rotation = playerRotation + Vector3.up * 180f;
             Vector3 spawnPoint = destinationArea.gameObject.transform.position;
-            var playerDirection = GetDirectionFromRotation(playerRotation.y + 0);
+            var playerDirection = GetDirectionFromRotation(playerRotation.y);
             var oppositeDirection = GetDirectionFromRotation(rotation.y);
 
             var playableDirectors = destinationArea.GetComponentsInChildren<PlayableDirector>();

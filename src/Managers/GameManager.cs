@@ -259,8 +259,7 @@ namespace AudioGame.Managers
             // exists.
             file.Directory.Create();
 
-            var filePath = file.FullName;
-            File.WriteAllText(filePath, JsonUtility.ToJson(saveData, true));
+            File.WriteAllText(file.FullName, JsonUtility.ToJson(saveData, true));
         }
 
         public void LoadGame(out double playerYRotation, out Vector2 playerPosition, out int playerChoice, 

@@ -68,15 +68,12 @@ namespace AudioGame.Managers
 
             if (onProgress != null)
             {
-                if (onProgress != null)
+                // Unity holds progress at 0.9 until activation, so the loop stops there;
+                // onProgress never receives values from 0.9 to 1.
+                while (asyncOp.progress < 0.9f)
                 {
-                    // Unity holds progress at 0.9 until activation, so the loop stops there;
-                    // onProgress never receives values from 0.9 to 1.
-                    while (asyncOp.progress < 0.9f)
-                    {
-                        onProgress(asyncOp.progress);
-                        yield return null;
-                    }
+                    onProgress(asyncOp.progress);
+                    yield return null;
                 }
             }
 

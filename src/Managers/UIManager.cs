@@ -164,10 +164,10 @@ namespace AudioGame.Managers
             return (AccessibleUIGroupRoot menu) =>
             {
                 // Only groups marked as popup and active in the hierarchy count as open.
-                bool opened = menu.m_PopUp && ((Component)menu).gameObject.activeInHierarchy;
+                bool opened = menu.m_PopUp && menu.gameObject.activeInHierarchy;
                 if (extraCondition != null)
                 {
-                    opened = opened && extraCondition(((Component)menu).GetComponent<BaseMenu>());
+                    opened = opened && extraCondition(menu.GetComponent<BaseMenu>());
                 }
                 return opened;
             };

@@ -249,14 +249,12 @@ namespace AudioGame.Audio.FMOD
 
         private void StartAudio()
         {
-            var result = FMODIdleBehavior.VOCallbackHandle;
-
             // The event is placed at the listener's position, so it sounds centred and is not
             // attenuated by distance.
             currentAudio.set3DAttributes(RuntimeUtils.To3DAttributes(this.audioListener.gameObject.transform.position));
             // The callback creates and releases programmer sounds; without it, events with
             // programmer instruments stay silent.
-            currentAudio.setCallback(result, EVENT_CALLBACK_TYPE.ALL);
+            currentAudio.setCallback(FMODIdleBehavior.VOCallbackHandle, EVENT_CALLBACK_TYPE.ALL);
             currentAudio.start();
             // Release right after start lets FMOD free the instance once it stops; the handle
             // stays usable until then.

@@ -43,15 +43,12 @@ namespace AudioGame.Audio.FMOD
             currentAudio = RuntimeManager.CreateInstance(eventRef);
             RuntimeManager.AttachInstanceToGameObject(currentAudio, transform);
 
-            //aloca funcao que faz print
-            var result = VOCallbackHandle;
-
             currentAudio.getDescription(out var desc);
             // The callback is set on both the description and the instance, so programmer sounds
             // are handled for this instance and for ones created later from the same description.
-            desc.setCallback(result, EVENT_CALLBACK_TYPE.ALL);
+            desc.setCallback(VOCallbackHandle, EVENT_CALLBACK_TYPE.ALL);
 
-            currentAudio.setCallback(result, EVENT_CALLBACK_TYPE.ALL);
+            currentAudio.setCallback(VOCallbackHandle, EVENT_CALLBACK_TYPE.ALL);
 
             currentAudio.start();
             currentAudio.release();

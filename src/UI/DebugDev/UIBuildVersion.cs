@@ -44,11 +44,9 @@ namespace AudioGame.UI.DebugDev
 
 		public virtual void DisplayOrHide()
 		{
-			var isActive = true;
-
 			if (this.versionText != null)
 			{
-				this.versionText.gameObject.SetActive(isActive);
+				this.versionText.gameObject.SetActive(true);
 			}
 		}
 

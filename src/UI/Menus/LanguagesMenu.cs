@@ -218,10 +218,8 @@ namespace AudioGame.UI.Menus
 
 			foreach (var languageSelector in this.languageSelectors)
 			{
-				Component btnSender = languageSelector;
-
-				var label = btnSender.GetComponentInChildren<Text>();
-				var localizeStringEvent = btnSender.GetComponentInChildren<LocalizeStringEvent>();
+				var label = languageSelector.GetComponentInChildren<Text>();
+				var localizeStringEvent = languageSelector.GetComponentInChildren<LocalizeStringEvent>();
 				// Buttons missing either a label or a LocalizeStringEvent are skipped.
 				if (localizeStringEvent == null || label == null)
 				{
