@@ -165,7 +165,7 @@ namespace AudioGame.Example
                     new MixerGroupMapping { settingsName = "Music", groupName = "Music", eventReference = Event("event:/UI/Music Sample") },
                 }));
 
-            var camera = new GameObject("Main Camera", typeof(Camera), typeof(StudioListener)) { tag = "MainCamera" };
+            new GameObject("Main Camera", typeof(Camera), typeof(StudioListener)) { tag = "MainCamera" };
             new GameObject("Steam").AddComponent<SteamHelper>().Set("gameManager", GameManager);
 
             var sceneLoader = new GameObject("Scene Loader").AddComponent<SceneLoaderManager>();

@@ -108,8 +108,8 @@ namespace AudioGame.Tests
             manager.ResetAll();
             steps.getPlaybackState(out PLAYBACK_STATE state);
             Assert.Equal(PLAYBACK_STATE.STOPPED, state);
-            snapshot.getParameterByName("Pause", out float label);
-            Assert.Equal(0f, label);
+            snapshot.getParameterByName("Pause", out float pause);
+            Assert.Equal(0f, pause);
         }
 
         [Fact]

@@ -169,8 +169,8 @@ namespace AudioGame.Tests
         public void WhileChasedAChoiceIsRandomAmongTheExitsOnly()
         {
             Game.Start(0);
-            FieldInfo rubro = typeof(Area).GetField("activeRubro", BindingFlags.NonPublic | BindingFlags.Static);
-            rubro.SetValue(null, new GameObject("Rubro"));
+            FieldInfo activeRubroField = typeof(Area).GetField("activeRubro", BindingFlags.NonPublic | BindingFlags.Static);
+            activeRubroField.SetValue(null, new GameObject("Rubro"));
             Random.InitState(7);
             try
             {
@@ -182,7 +182,7 @@ namespace AudioGame.Tests
             }
             finally
             {
-                rubro.SetValue(null, null);
+                activeRubroField.SetValue(null, null);
             }
         }
 

@@ -148,9 +148,9 @@ namespace AudioGame.Tests
             Assert.False(input.inputIsActive);
             Assert.True(MainScene.PauseMenu.gameObject.activeSelf);
             snapshot.getPlaybackState(out PLAYBACK_STATE snapshotState);
-            snapshot.getParameterByName("Pause", out float label);
+            snapshot.getParameterByName("Pause", out float pause);
             Assert.Equal(PLAYBACK_STATE.PLAYING, snapshotState);
-            Assert.Equal(1f, label);
+            Assert.Equal(1f, pause);
             probe.getPlaybackState(out PLAYBACK_STATE probeState);
             Assert.Equal(PLAYBACK_STATE.PLAYING, probeState);
 
@@ -159,8 +159,8 @@ namespace AudioGame.Tests
             Assert.Equal(GameManager.GameState.INTERACTING, MainScene.GameManager.CurrentGameState);
             Assert.False(MainScene.PauseMenu.gameObject.activeSelf);
             Assert.True(input.inputIsActive);
-            snapshot.getParameterByName("Pause", out label);
-            Assert.Equal(0f, label);
+            snapshot.getParameterByName("Pause", out pause);
+            Assert.Equal(0f, pause);
             probe.getPlaybackState(out probeState);
             Assert.Equal(PLAYBACK_STATE.STOPPED, probeState);
             Assert.Contains("[FMOD] play event:/Rubro/Intro", Game.Heard());
